@@ -321,7 +321,7 @@ namespace Troubleshooter
          * Compare two guid strings to tell if they are equal. Accounts for bad formatting. Uses Guid.Equals
          * method.
          */
-        private static bool compareGuidStrings(string guid1, string guid2)
+        internal static bool compareGuidStrings(string guid1, string guid2)
         {
             // Returns false if either string is empty or null, or if either does not parse.
             // Backslashes are trimmed from both ends. Guid parsing ignores braces and case, so

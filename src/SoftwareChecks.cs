@@ -26,6 +26,11 @@ namespace Troubleshooter
         /// </summary>
         private static string xmlFile = Environment.GetFolderPath(
             Environment.SpecialFolder.LocalApplicationData) + "\\Ixledor\\conflict_progs.xml";
+        /// <summary>
+        /// The folder that holds xmlFile. InstallationChecks warns when it is missing.
+        /// </summary>
+        internal static string dataFolder = Environment.GetFolderPath(
+            Environment.SpecialFolder.LocalApplicationData) + "\\Ixledor";
 
         /// <summary>
         /// Passes the tab name and a test count of one.

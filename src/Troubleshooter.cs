@@ -5,6 +5,9 @@ using System.Windows.Forms;
 using log4net;
 using System.ComponentModel;
 
+// Reads the log4net settings from App.config.
+[assembly: log4net.Config.XmlConfigurator(Watch = false)]
+
 namespace Troubleshooter
 {
     static class Troubleshooter
