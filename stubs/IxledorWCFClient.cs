@@ -5,7 +5,6 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using Ixledor;
 
 namespace Ixledor.ServiceComms.IxledorNOWServiceClient
 {
