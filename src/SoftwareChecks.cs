@@ -103,16 +103,18 @@ namespace Troubleshooter
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(List<FWDescript>));
-                TextReader reader = new StreamReader(xmlFile);
-                XmlReaderSettings settings = new XmlReaderSettings();
-                // With DTDs prohibited and no resolver, a file that declares a DTD or references
-                // external entities fails to load, and the catch falls back to the built-in list.
-                settings.DtdProcessing = DtdProcessing.Prohibit;
-                settings.XmlResolver = null;
-                XmlReader xmlReader = XmlReader.Create(reader, settings);
-                fwList = (List<FWDescript>)serializer.Deserialize(xmlReader);
-                xmlReader.Close();
-                reader.Close();
+                // Disposing the reader closes the file when deserialization throws too.
+                using (TextReader reader = new StreamReader(xmlFile))
+                {
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    // With DTDs prohibited and no resolver, a file that declares a DTD or references
+                    // external entities fails to load, and the catch falls back to the built-in list.
+                    settings.DtdProcessing = DtdProcessing.Prohibit;
+                    settings.XmlResolver = null;
+                    XmlReader xmlReader = XmlReader.Create(reader, settings);
+                    fwList = (List<FWDescript>)serializer.Deserialize(xmlReader);
+                    xmlReader.Close();
+                }
             }
             catch (Exception)
             {
