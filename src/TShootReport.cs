@@ -93,7 +93,8 @@ namespace Troubleshooter
         private void descriptionBox_LinkClicked(object sender, LinkClickedEventArgs e)
         {
             // Opens the link in its default handler. Start can return null when no new process is
-            // started.
+            // started. The previous process object is disposed before it is replaced.
+            this.p?.Dispose();
             this.p = System.Diagnostics.Process.Start(e.LinkText);
         }
 
