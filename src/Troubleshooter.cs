@@ -49,12 +49,15 @@ namespace Troubleshooter
 
                 log.Debug("Executing tests...");
 
-                //Run the tests
-                bw.RunWorkerAsync();
+                //Run the tests once the form is shown, so its window handle exists for the
+                //worker's progress updates
+                progress.Shown += delegate { bw.RunWorkerAsync(); };
 
                 // Blocks until workComplete closes the form. The report is therefore built only
-                // after all checks, including the software checks, have finished.
-                progress.ShowDialog();
+                // after all checks, including the software checks, have finished. workComplete
+                // clears progress, so the form is disposed through its own reference.
+                using (ProgressGui shown = progress)
+                    shown.ShowDialog();
 
                 log.Debug("Tests finished");
 
@@ -77,6 +80,7 @@ namespace Troubleshooter
 
                 //Determine if we're running it again
                 runAgain = report.getRunAgain();
+                report.Dispose();
                 if (runAgain)
                 {
                     log.Debug("Running again...");
@@ -135,6 +139,8 @@ namespace Troubleshooter
 
         private static void workComplete(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                log.Error("A check failed with an exception.", e.Error);
             // Cleared after closing so a second completion call does nothing.
             if (progress != null)
             {
