@@ -112,7 +112,7 @@ namespace Troubleshooter
                 Ixledor.GenerateLogs.Program.ShowErrorForException(new Errors()
                 {
                     errorText = "Could not launch error reporter",
-                    errorCode = (uint)0xCD101004
+                    errorCode = 0xCD101004
                 }, "Error Reporter", Troubleshooter.log, ex);
             }
         }
@@ -134,10 +134,10 @@ namespace Troubleshooter
             this.closeButton = new Button();
             this.descriptionBox = new RichTextBox();
             this.reportButton = new Button();
-            ((Control)this.tabPane).SuspendLayout();
-            ((Control)this).SuspendLayout();
-            this.tabPane.Controls.Add((Control)this.tabPage1);
-            this.tabPane.Controls.Add((Control)this.tabPage2);
+            this.tabPane.SuspendLayout();
+            this.SuspendLayout();
+            this.tabPane.Controls.Add(this.tabPage1);
+            this.tabPane.Controls.Add(this.tabPage2);
             this.tabPane.Location = new Point(-1, 0);
             this.tabPane.Name = "tabPane";
             this.tabPane.SelectedIndex = 0;
@@ -187,19 +187,19 @@ namespace Troubleshooter
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(389, 328);
-            ((Control.ControlCollection)this.Controls).Add((Control)this.reportButton);
-            ((Control.ControlCollection)this.Controls).Add((Control)this.descriptionBox);
-            ((Control.ControlCollection)this.Controls).Add((Control)this.closeButton);
-            ((Control.ControlCollection)this.Controls).Add((Control)this.rerunButton);
-            ((Control.ControlCollection)this.Controls).Add((Control)this.tabPane);
+            this.Controls.Add(this.reportButton);
+            this.Controls.Add(this.descriptionBox);
+            this.Controls.Add(this.closeButton);
+            this.Controls.Add(this.rerunButton);
+            this.Controls.Add(this.tabPane);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.Icon = (Icon)a.GetObject("$this.Icon");
             this.MaximizeBox = false;
             this.Name = "TShootReport";
             this.Text = "Troubleshooting Report";
-            ((Control)this.tabPane).ResumeLayout(false);
-            ((Control)this).ResumeLayout(false);
-            ((Control)this).PerformLayout();
+            this.tabPane.ResumeLayout(false);
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
     }
 }
