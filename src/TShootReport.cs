@@ -32,7 +32,7 @@ namespace Troubleshooter
         private Button reportButton;
 
 
-        public Process p = new Process();
+        public Process linkProcess = new Process();
 
         public TShootReport()
         {
@@ -58,9 +58,9 @@ namespace Troubleshooter
 
         public TabPage addTab(string name)
         {
-            TabPage a = new TabPage(name);
-            this.addTab(a);
-            return a;
+            TabPage page = new TabPage(name);
+            this.addTab(page);
+            return page;
         }
 
         private void closeButton_Click(object sender, EventArgs e)
@@ -94,8 +94,8 @@ namespace Troubleshooter
         {
             // Opens the link in its default handler. Start can return null when no new process is
             // started. The previous process object is disposed before it is replaced.
-            this.p?.Dispose();
-            this.p = System.Diagnostics.Process.Start(e.LinkText);
+            this.linkProcess?.Dispose();
+            this.linkProcess = System.Diagnostics.Process.Start(e.LinkText);
         }
 
         private void reportButton_Click(object sender, EventArgs e)
@@ -104,8 +104,8 @@ namespace Troubleshooter
             {
                 // Failures here are shown through ShowErrorForException instead of escaping the
                 // click handler.
-                ErrorReport a = new ErrorReport(Exceptions.getInstallDirectory());
-                a.Show();
+                ErrorReport errorReport = new ErrorReport(Exceptions.getInstallDirectory());
+                errorReport.Show();
             }
             catch (Exception ex)
             {
@@ -126,7 +126,7 @@ namespace Troubleshooter
 
         private void InitializeComponent()
         {
-            ComponentResourceManager a = new ComponentResourceManager(typeof(TShootReport));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(TShootReport));
             this.tabPane = new TabControl();
             this.tabPage1 = new TabPage();
             this.tabPage2 = new TabPage();
@@ -193,7 +193,7 @@ namespace Troubleshooter
             this.Controls.Add(this.rerunButton);
             this.Controls.Add(this.tabPane);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.Icon = (Icon)a.GetObject("$this.Icon");
+            this.Icon = (Icon)resources.GetObject("$this.Icon");
             this.MaximizeBox = false;
             this.Name = "TShootReport";
             this.Text = "Troubleshooting Report";
