@@ -115,8 +115,7 @@ namespace Troubleshooter
                 // Counts the current check before it runs. If the counts sum to 8 and the first
                 // check reports 2, the bar shows 25% as that check starts. It reaches 100% before
                 // the last check runs.
-                float p = ((float)testsRan) * 100.0f / numTests;
-                int percent = (int)Math.Round(p);
+                int percent = (int)Math.Round(testsRan * 100.0f / numTests);
                 Console.WriteLine("Progress: {0}", percent);
                 // The worker thread cannot touch the form directly. Invoke runs the update on the
                 // UI thread and waits for it.
