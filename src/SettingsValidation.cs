@@ -137,9 +137,8 @@ namespace Troubleshooter
             else if (internetGuid.Equals("none"))
             {
                 // Not sharing is only a warning. It returns true so the later checks still run.
-                string msg = INETINT_NO_SHARING;
-                Troubleshooter.log.Debug(msg);
-                addReportItem(new ReportLabel(msg, "", TShootReport.WARNING_COLOR));
+                Troubleshooter.log.Debug(INETINT_NO_SHARING);
+                addReportItem(new ReportLabel(INETINT_NO_SHARING, "", TShootReport.WARNING_COLOR));
                 return true;
             }
 
